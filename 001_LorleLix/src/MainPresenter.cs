@@ -60,7 +60,7 @@ namespace LorleLix
         private void FillModelsDic()
         {
             _modelsDictionary.Clear();
-            _modelsDictionary.Add(ScaleModel.Dibal_500, "Dibal 500" );
+            _modelsDictionary.Add(ScaleModel.Dibal500, "Dibal 500" );
         }
         private void _view_SelectedChanged(object o, int index)
         {
