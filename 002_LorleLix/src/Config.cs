@@ -108,8 +108,11 @@ namespace LorleLix {
 			        xs.Serialize(writer, this);
 			     }
 
-			     RegistrySecurity ac = nodeComp.GetAccessControl();
-			     nodeComp.SetAccessControl(ac);
+			     // Mono has no registry ACLs: GetAccessControl throws there.
+			     if (Environment.OSVersion.Platform == PlatformID.Win32NT) {
+			         RegistrySecurity ac = nodeComp.GetAccessControl();
+			         nodeComp.SetAccessControl(ac);
+			     }
 			     // Overwrites the whole XML; an empty list saves an empty Scales element.
 			     nodeComp.SetValue("Config", text.ToString());
 				 exception = null;
