@@ -88,6 +88,8 @@ namespace Tests
             using (var form = Open(Store.TwoScales))
             {
                 Select(form, 1);
+                Click(form, "Сохранить");
+                Select(form, 1);
                 form.CurrentName = "C";
                 form.CurrentEndPoint = new IPEndPoint(IPAddress.Loopback, 5002);
                 Click(form, "Сохранить");
@@ -99,6 +101,19 @@ namespace Tests
                 var stored = Config.Load(Store.Guid, out ex).Scales;
                 Assert.Equal(new[] { "A", "C", "D" }, stored.Select(scale => scale.Name));
                 Assert.Equal(new[] { 0, 3, 4 }, stored.Select(scale => scale.LogicalNumber));
+            }
+        }
+
+        [Fact]
+        public void SaveOnAnEmptyListStoresANewScaleWithNoAddressAndTheFirstModel()
+        {
+            using (var form = Open("<Config><Scales /></Config>"))
+            {
+                Click(form, "Новые");
+                Click(form, "Сохранить");
+                Exception ex;
+                var scale = Config.Load(Store.Guid, out ex).Scales.Single();
+                Assert.Equal(new object[] { null, (ushort) 0, ScaleModel.Dibal500 }, new object[] { scale.IpBytes, scale.Port, scale.Model });
             }
         }
 

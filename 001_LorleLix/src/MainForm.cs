@@ -73,7 +73,8 @@ namespace DKDibalConfig
 
         public IEnumerable<string> Models
         {
-            set { _model.Items.Clear(); _model.Items.AddRange(value.ToArray()); }
+            // The presenter saves the chosen model, so a new scale starts with the first one.
+            set { _model.Items.Clear(); _model.Items.AddRange(value.ToArray()); if (_model.Items.Count > 0) _model.SelectedIndex = 0; }
         }
 
         public DataTable ScalesTable

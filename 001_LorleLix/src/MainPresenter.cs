@@ -85,18 +85,18 @@ namespace LorleLix
             var currentScale = config.Scales.SingleOrDefault(sc => sc.LogicalNumber == _view.CurrentLogicalNumber);
             if (currentScale != null)
             {
-                currentScale.Port = (ushort) _view.CurrentEndPoint.Port;
+                currentScale.Port = (ushort) (_view.CurrentEndPoint?.Port ?? 0);
                 currentScale.Name = _view.CurrentName;
                 currentScale.ScalesGroup = _view.CurrentScalesGroup;
-                currentScale.IpBytes = _view.CurrentEndPoint.Address.GetAddressBytes();
+                currentScale.IpBytes = _view.CurrentEndPoint?.Address.GetAddressBytes();
                 currentScale.Model = _modelsDictionary.Keys.ElementAt(_view.CurrentModelIndex);
             }
             else
             {
                 config.Scales.Add(new Scale()
                 {
-                    IpBytes = _view.CurrentEndPoint.Address.GetAddressBytes(),
-                    Port = (ushort) _view.CurrentEndPoint.Port,
+                    IpBytes = _view.CurrentEndPoint?.Address.GetAddressBytes(),
+                    Port = (ushort) (_view.CurrentEndPoint?.Port ?? 0),
                     LogicalNumber = _view.CurrentLogicalNumber,
                     Model = _modelsDictionary.Keys.ElementAt(_view.CurrentModelIndex),
                     Name = _view.CurrentName,

@@ -30,16 +30,19 @@ namespace LorleLix {
 			if (classes != null)
 			{
 				var result = classes.OpenSubKey(name, writealbe);
+				classes.Close();
 				if ( result != null )
 					return result;
 			}
-			classes = Registry.ClassesRoot.OpenSubKey("Wow6432Node");
-			if (classes == null)
+			var wow = Registry.ClassesRoot.OpenSubKey("Wow6432Node");
+			if (wow == null)
 				return null;
-			classes = classes.OpenSubKey("CLSID");
+			classes = wow.OpenSubKey("CLSID");
+			wow.Close();
 			if (classes != null)
 			{
 				var result = classes.OpenSubKey(name, writealbe);
+				classes.Close();
 				if ( result != null )
 					return result;
 			}
@@ -61,6 +64,7 @@ namespace LorleLix {
 				}
 				
 				object value = nodeComp.GetValue("Config");
+				nodeComp.Close();
 				// A missing value still yields an empty Config, with exception set as a notice.
 				if (value == null) 
 					exception = new Exception("Конфигурация не найдена, но будет создана при первом сохранении");
@@ -115,6 +119,7 @@ namespace LorleLix {
 			     }
 			     // Overwrites the whole XML; an empty list saves an empty Scales element.
 			     nodeComp.SetValue("Config", text.ToString());
+			     nodeComp.Close();
 				 exception = null;
 			} catch (Exception) {
 				exception = new Exception("Ошибка при попытке сохранения конфигурации");
