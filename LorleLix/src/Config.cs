@@ -25,11 +25,11 @@ namespace LorleLix {
 		/// <summary>
 		/// Looks under CLSID first, then Wow6432Node\CLSID; returns null when neither has the key.
 		/// </summary>
-		private static RegistryKey FindClassNode(string name, bool writealbe = false) {
+		private static RegistryKey FindClassNode(string name, bool writable = false) {
 			var classes = Registry.ClassesRoot.OpenSubKey("CLSID");
 			if (classes != null)
 			{
-				var result = classes.OpenSubKey(name, writealbe);
+				var result = classes.OpenSubKey(name, writable);
 				classes.Close();
 				if ( result != null )
 					return result;
@@ -41,7 +41,7 @@ namespace LorleLix {
 			wow.Close();
 			if (classes != null)
 			{
-				var result = classes.OpenSubKey(name, writealbe);
+				var result = classes.OpenSubKey(name, writable);
 				classes.Close();
 				if ( result != null )
 					return result;
