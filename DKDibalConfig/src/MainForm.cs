@@ -16,7 +16,7 @@ namespace DKDibalConfig
         };
         private readonly NumericUpDown _number = new NumericUpDown { Minimum = int.MinValue, Maximum = int.MaxValue };
         private readonly TextBox _ip = new TextBox();
-        private readonly NumericUpDown _port = new NumericUpDown { Maximum = 65535 };
+        private readonly NumericUpDown _port = new NumericUpDown { Maximum = IPEndPoint.MaxPort };
         private readonly ComboBox _model = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList };
         private readonly TextBox _name = new TextBox();
         private readonly NumericUpDown _group = new NumericUpDown { Minimum = int.MinValue, Maximum = int.MaxValue };

@@ -70,7 +70,7 @@ namespace LorleLix
             _view.CurrentLogicalNumber = scale.LogicalNumber;
             // Port must be 1 to 65535 and bytes present before building an endpoint; otherwise the
             // view is cleared with null.
-            if (scale.IpBytes != null && scale.Port >= 1 && scale.Port <= 65535) _view.CurrentEndPoint = new IPEndPoint(new IPAddress(scale.IpBytes), scale.Port);
+            if (scale.IpBytes != null && scale.Port >= 1 && scale.Port <= IPEndPoint.MaxPort) _view.CurrentEndPoint = new IPEndPoint(new IPAddress(scale.IpBytes), scale.Port);
             else _view.CurrentEndPoint = null;
             // Model index follows dictionary key order, the same order used for the Models list in
             // Init; a model missing from the dictionary gives -1.
