@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Microsoft.Win32;
-using System.Security.AccessControl;
 using System.Xml.Serialization;
 using System.Text;
 using System.IO;
@@ -114,8 +113,7 @@ namespace LorleLix {
 
 			     // Mono has no registry ACLs: GetAccessControl throws there.
 			     if (Environment.OSVersion.Platform == PlatformID.Win32NT) {
-			         RegistrySecurity ac = nodeComp.GetAccessControl();
-			         nodeComp.SetAccessControl(ac);
+			         nodeComp.SetAccessControl(nodeComp.GetAccessControl());
 			     }
 			     // Overwrites the whole XML; an empty list saves an empty Scales element.
 			     nodeComp.SetValue("Config", text.ToString());
